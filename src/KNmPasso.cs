@@ -150,17 +150,16 @@ namespace KNmPassoBD
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] dataIn;
-
-            if (!(Data is DBNull))
-                dataIn = (object[])Data;
-            else
-            {
-                dataIn = new object[1];
-                dataIn[0] = "";
-            }
+            object[] dataIn = null;
             try
             {
+                if (!(Data is DBNull))
+                    dataIn = (object[])Data;
+                else
+                {
+                    dataIn = new object[1];
+                    dataIn[0] = "";
+                }
                 return com.AS_DataRequest(ProviderName, dataIn);
             }
             catch (FaultException W)
