@@ -8,7 +8,7 @@ using KNmPassoBD.ServiceReference;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class Servicio : IKNmPassoWCF
     {
         static readonly SqliteConnection Db = Abrir();
