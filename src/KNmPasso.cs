@@ -20,8 +20,8 @@ namespace KNmPassoBD
     public class KNmPasso : IKNmPasso, IAppServer, IDisposable
     {
         /// <summary>
-        /// Replaced whenever Set_Appserver or InicializaServer runs. Earlier references to the old
-        /// channel are not closed here.
+        /// Replaced whenever Set_Appserver or InicializaServer runs. Set_Appserver aborts the old
+        /// channel once the new one is built.
         /// </summary>
         IKNmPassoWCF com;
         /// <summary>
@@ -560,7 +560,10 @@ namespace KNmPassoBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            IKNmPassoWCF anterior = com;
             com = new KactusDiscovery.ServiceWrapper<IKNmPassoWCF>(valueA, valueB).Channel;
+            if (anterior != null)
+                ((IClientChannel)anterior).Abort();
         }
 
         /// <summary>
