@@ -62,7 +62,7 @@ namespace KNmPassoBD
             {
                 throw new COMException(W.Message);
             }
-            catch (CommunicationException T)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object Resp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -70,7 +70,7 @@ namespace KNmPassoBD
                     return DBNull.Value;
                 return Resp;
             }
-            catch (TimeoutException t)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object Resp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -124,14 +124,14 @@ namespace KNmPassoBD
             {
                 throw new COMException(W.Message);
             }
-            catch (CommunicationException T)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object Resp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref dataIn, ref OwnerData);
                 Params = "";
                 return Resp;
             }
-            catch (TimeoutException t)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object Resp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref dataIn, ref OwnerData);
@@ -166,7 +166,7 @@ namespace KNmPassoBD
             {
                 throw new COMException(W.Message);
             }
-            catch (CommunicationException T)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, dataIn);
@@ -191,7 +191,7 @@ namespace KNmPassoBD
             {
                 throw new COMException(W.Message);
             }
-            catch (CommunicationException T)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -217,7 +217,7 @@ namespace KNmPassoBD
             {
                 throw new COMException(W.Message);
             }
-            catch (CommunicationException T)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -244,7 +244,7 @@ namespace KNmPassoBD
             {
                 throw new COMException(W.Message);
             }
-            catch (CommunicationException T)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -514,7 +514,7 @@ namespace KNmPassoBD
             {
                 throw new COMException(W.Message);
             }
-            catch (CommunicationException T)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object[] indata = (object[])pDataIN;
@@ -526,7 +526,7 @@ namespace KNmPassoBD
 
                 return (retorno);
             }
-            catch (TimeoutException t)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] indata = (object[])pDataIN;
