@@ -447,8 +447,7 @@ namespace KNmPassoBD
             try
             {
                 object[] indata = (object[])pDataIN;
-                Int32 retorno = com.GenerarRMT(indata);
-                return retorno;
+                return com.GenerarRMT(indata);
             }
             catch (FaultException W)
             {
